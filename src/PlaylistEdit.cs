@@ -478,6 +478,34 @@ namespace Risuhen
             }
         }
 
+        //plsのみ　曲のFile行と同じ番号のTitle行・Length行を削除する関数
+        private int[] del_plsLine(int del_index, int[] delNum)
+        {
+            string num = Line[path_LineNum[del_index]].Substring(4, Line[path_LineNum[del_index]].IndexOf('=') - 4);
+
+            // Removes from the bottom up; each removal moves the path lines below it up by one.
+            for (int l = Line.Length - 1; l >= 0; l--)
+            {
+                if (l == path_LineNum[del_index] || Line[l].StartsWith("Title" + num + "=") || Line[l].StartsWith("Length" + num + "="))
+                {
+                    Line = Array_Function.RemoveArrayString(Line, l);
+                    for (int j = 0; j < path_LineNum.Length; j++)
+                    {
+                        if (path_LineNum[j] > l)
+                            path_LineNum[j]--;
+                    }
+                }
+            }
+            path_LineNum = Array_Function.RemoveArrayInt(path_LineNum, del_index);
+
+            // The tracks after the deleted one drop their number by one more.
+            delNum = Array_Function.RemoveArrayInt(delNum, del_index);
+            for (int j = del_index; j < delNum.Length; j++)
+                delNum[j]++;
+
+            return delNum;
+        }
+
         //プレイリストを保管する関数 trueで成功 writeでエラーの可能性があるのでtry catch
         public bool save_Playlist(string File)
         {
@@ -550,6 +578,33 @@ namespace Risuhen
             }
             // Set last so takeTitle above kept using the M3U rules during the loop.
             type = true;
+        }
+        //plsをm3uへ拡張子を変えるような関数
+        public void change_M3U()
+        {
+            if (!type)
+                return;
+            string[] Path = listCreate();
+            string[] new_Line = new string[0];
+            new_Line = Array_Function.addArrayString(new_Line, "#EXTM3U");
+            string title;
+
+            for (int i = 0; i < path_LineNum.Length; i++)
+            {
+                // takeTitle still reads the PLS Line, which is replaced only after the loop.
+                title = takeTitle(i);
+                if (title.Length > 0)
+                {
+                    //タイトル表示行を追加
+                    new_Line = Array_Function.addArrayString(new_Line, "#EXTINF:" + title);
+                }
+                //パス表示行を追加
+                new_Line = Array_Function.addArrayString(new_Line, Path[i]);
+                path_LineNum[i] = new_Line.Length - 1;
+            }
+
+            Line = new_Line;
+            type = false;
         }
         //タイトル情報を足りない部分は””で返す関数
         public string takeTitle(int index)

@@ -314,5 +314,58 @@ namespace Risuhen
 			string dst = getsetValue("IPRD_v2", "IPRD", 200, 100, ref album_v2, ref album);
 			return dst;
 		}
+
+		/// <summary>
+		/// Loads the file and reads one value: name for an MP3 into field, otherName for another
+		/// type into otherField, marking number or otherNumber in search_num.
+		/// </summary>
+		private string getsetValue(string name, string otherName, int number, int otherNumber, ref string field, ref string otherField)
+		{
+			if(mp3infp_Load(hWnd, path[thisindex]) != ERROR_SUCCESS)
+			{
+				return string.Empty;
+			}
+			FileType = mp3infp_GetType();
+
+			string buf = string.Empty;
+			if(FileType == MP3INFP_FILE_MP3)
+			{
+				if(!mp3infp_GetValue(name, ref buf) || buf == null)
+					buf = string.Empty;
+				field = buf;
+			}
+			else
+			{
+				if(!mp3infp_GetValue(otherName, ref buf) || buf == null)
+					buf = string.Empty;
+				otherField = buf;
+				number = otherNumber;
+			}
+
+			if(!checkItemNumberExsist(thisindex, number))
+			{
+				search_num[thisindex] += number;
+			}
+			return buf;
+		}
+
+		/// <summary>
+		/// 演奏時間（秒）を返す　読むのは最初の一回だけ（search_numの千の位）
+		/// </summary>
+		public int getLength()
+		{
+			if(checkItemNumberExsist(thisindex, 1000))
+			{
+				return length;
+			}
+
+			string buf = string.Empty;
+			if(mp3infp_Load(hWnd, path[thisindex]) == ERROR_SUCCESS && mp3infp_GetValue("LENGTH", ref buf))
+			{
+				int.TryParse(buf, out length);
+				search_num[thisindex] += 1000;
+			}
+			return length;
+		}
 	}
 }
