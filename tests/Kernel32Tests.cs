@@ -5,7 +5,7 @@ using Xunit;
 namespace Risuhen.Tests
 {
 	// Goes through the kernel32.dll stand-in (stubs/kernel32.c) as PlaylistEdit, FindFile and FileCopyEdit call it.
-	public class Kernel32Tests
+	public class Kernel32Tests : IDisposable
 	{
 		private readonly string dir = Path.Combine(Path.GetTempPath(), "risuhen-k32-" + Guid.NewGuid().ToString("N"));
 		private readonly string[] songs;
@@ -17,6 +17,11 @@ namespace Risuhen.Tests
 				Path.Combine(dir, "music", "short.mp3"), Path.Combine(dir, "music", "My Folder", "Another Song.mp3") };
 			foreach (string song in songs)
 				File.WriteAllText(song, "x");
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(dir, true);
 		}
 
 		private static string Win(string path)

@@ -6,13 +6,18 @@ using Xunit;
 namespace Risuhen.Tests
 {
 	// Reads the files that it writes through the mp3infp.dll replacement (stubs/mp3infp.cpp), as FindFile does.
-	public class Mp3infpTests
+	public class Mp3infpTests : IDisposable
 	{
 		private readonly string dir = Path.Combine(Path.GetTempPath(), "risuhen-mp3-" + Guid.NewGuid().ToString("N"));
 
 		public Mp3infpTests()
 		{
 			Directory.CreateDirectory(dir);
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(dir, true);
 		}
 
 		private static string Win(string path)

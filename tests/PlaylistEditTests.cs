@@ -4,13 +4,18 @@ using Xunit;
 
 namespace Risuhen.Tests
 {
-	public class PlaylistEditTests
+	public class PlaylistEditTests : IDisposable
 	{
 		private readonly string dir = Path.Combine(Path.GetTempPath(), "risuhen-pe-" + Guid.NewGuid().ToString("N"));
 
 		public PlaylistEditTests()
 		{
 			Directory.CreateDirectory(dir);
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(dir, true);
 		}
 
 		// Writes a playlist and returns its path as Windows gives it (backslashes)
