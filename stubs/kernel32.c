@@ -152,13 +152,12 @@ static int find_path(const char *src, char *buf, int size, int shortnames)
 
 		const char *name = part;
 		char **names = NULL;
-		int count = 0;
+		int count = 0, found = -1;
 		if (strcmp(part, ".") && strcmp(part, ".."))
 		{
 			names = read_folder(current, &count);
 			if (!names)
 				return 0;
-			int found = -1;
 			for (int i = 0; i < count && found < 0; i++)
 				if (!strcmp(names[i], part))
 					found = i;
@@ -184,23 +183,17 @@ static int find_path(const char *src, char *buf, int size, int shortnames)
 				alias_of(names, found, alias);
 				name = alias;
 			}
-			/* current follows the real entry, whatever name the result shows */
-			if (strlen(current) + strlen(names[found]) + 2 > sizeof(current))
-			{
-				free_folder(names, count);
-				return 0;
-			}
-			strcat(strcat(current, "/"), names[found]);
 		}
-		else
-			strcat(strcat(current, "/"), part);
 
-		if (rlen + strlen(name) + 2 > sizeof(result))
+		/* current follows the real entry, whatever name the result shows */
+		const char *real = names ? names[found] : part;
+		if (strlen(current) + strlen(real) + 2 > sizeof(current) || rlen + strlen(name) + 2 > sizeof(result))
 		{
 			if (names)
 				free_folder(names, count);
 			return 0;
 		}
+		strcat(strcat(current, "/"), real);
 		if (rlen > 0 && result[rlen - 1] != '\\')
 			result[rlen++] = '\\';
 		strcpy(result + rlen, name);

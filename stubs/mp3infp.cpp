@@ -63,7 +63,8 @@ int mp3infp_Load(void *hWnd, const char *szFileName)
 	for (char &c : path)
 		if (c == '\\')
 			c = '/';
-	std::string ext = path.substr(path.find_last_of("./") == std::string::npos ? path.size() : path.find_last_of("./"));
+	std::string::size_type dot = path.find_last_of('.');
+	std::string ext = dot == std::string::npos || path.find('/', dot) != std::string::npos ? "" : path.substr(dot);
 	for (char &c : ext)
 		c = (char)std::tolower((unsigned char)c);
 
