@@ -327,17 +327,16 @@ namespace Risuhen
 			}
 			FileType = mp3infp_GetType();
 
+			bool mp3 = (FileType == MP3INFP_FILE_MP3);
 			string buf = string.Empty;
-			if(FileType == MP3INFP_FILE_MP3)
+			if(!mp3infp_GetValue(mp3 ? name : otherName, ref buf) || buf == null)
+				buf = string.Empty;
+			if(mp3)
 			{
-				if(!mp3infp_GetValue(name, ref buf) || buf == null)
-					buf = string.Empty;
 				field = buf;
 			}
 			else
 			{
-				if(!mp3infp_GetValue(otherName, ref buf) || buf == null)
-					buf = string.Empty;
 				otherField = buf;
 				number = otherNumber;
 			}
