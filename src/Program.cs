@@ -213,10 +213,11 @@ namespace Risuhen
 				}
 			}
 
+			long need_KB = (need + 1023) / 1024;
 			long free = fce.freeDrive();
-			if(free != -1 && (need + 1023) / 1024 > free)
+			if(free != -1 && need_KB > free)
 			{
-				return Array_Function.addArrayString(errors, copy_Path + ": " + ((need + 1023) / 1024).ToString() + " KB needed, " + free.ToString() + " KB free");
+				return Array_Function.addArrayString(errors, copy_Path + ": " + need_KB.ToString() + " KB needed, " + free.ToString() + " KB free");
 			}
 			if(oc.getPathChange())
 				return Array_Function.addArrayStrings(errors, fce.changeFilePath_FileCopy());
