@@ -54,7 +54,7 @@ namespace Risuhen
 
 				if(line[0] == '[' && line[line.Length - 1] == ']')
 				{
-					thiscategory++;
+					thiscategory = Category.Length;
 					Category = Array_Function.addArrayString(Category, line.Substring(1,line.Length - 2));
 				}
 				else

@@ -85,10 +85,10 @@ namespace Risuhen
                     {
                         // In PLS, only "File" lines that hold an '=' after the key are track
                         // paths; Title, Length and the other keys are skipped.
-                        if (type && !Line[k].Substring(0, 4).Equals("File"))
+                        if (type && !Line[k].StartsWith("File"))
                             continue;
 
-                        if (type && Line[k].Substring(0, 4).Equals("File"))
+                        if (type && Line[k].StartsWith("File"))
                         {
                             if (Line[k].IndexOf('=', 4) != -1)
                             {
@@ -104,7 +104,8 @@ namespace Risuhen
             }
 
             //ドライブ記録
-            drive = File_Path.Substring(0, File_Path.IndexOf("\\"));
+            // A name without '\' lies in the current folder and has no drive.
+            drive = File_Path.Substring(0, Math.Max(File_Path.IndexOf("\\"), 0));
         }
 
         //現在のプレイリスト形式がM3Uが返す関数
@@ -170,8 +171,8 @@ namespace Risuhen
             if (path.Length > 0)
             {
                 // A path counts as lacking a drive when it has no ':' or its first ':' comes after
-                // the first '\'; such paths get the drive of the playlist file itself.
-                if (path.IndexOf(':') < 0 || path.IndexOf(':') > path.IndexOf('\\'))
+                // a '\'; such paths get the drive of the playlist file itself.
+                if (path.IndexOf(':') < 0 || (path.IndexOf('\\') >= 0 && path.IndexOf(':') > path.IndexOf('\\')))
                 {
                     // ドライブ名がない場合
                     if (path[0] == '\\')
@@ -272,7 +273,7 @@ namespace Risuhen
 
             for (int i = 0; i < Line_Path.Length; i++)
             {
-                if (Line_Path[i].IndexOf(':') < 0 || Line_Path[i].IndexOf(':') > Line_Path[i].IndexOf('\\'))
+                if (Line_Path[i].IndexOf(':') < 0 || (Line_Path[i].IndexOf('\\') >= 0 && Line_Path[i].IndexOf(':') > Line_Path[i].IndexOf('\\')))
                 {
                     // ドライブ名がない場合
                     if (Line_Path[i][0] == '\\')
@@ -290,9 +291,16 @@ namespace Risuhen
                 StringBuilder Str = new StringBuilder(255);
                 //関数が返した文字列の長さが返ってくる
                 int ret = GetLongPathName(Line_Path[i], Str, Str.Capacity);
+                // A nonzero return with nothing written means the buffer was too small and ret is
+                // the size needed, so it retries with a larger buffer.
+                if (ret != 0 && Str.Length <= 0)
+                {
+                    Str.Capacity = ret + 1;
+                    ret = GetLongPathName(Line_Path[i], Str, Str.Capacity);
+                }
                 // On failure the unconverted path is kept and reported; GetFullPath then
                 // normalizes it either way.
-                if (ret == 0)
+                if (ret == 0 || Str.Length <= 0)
                 {
                     //変換失敗
                     Str = Str.Remove(0, Str.Length);

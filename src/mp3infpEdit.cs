@@ -71,9 +71,8 @@ namespace Risuhen
 					if(id3 == 1 || id3 == 2)
 						tag = ((mp3infpData)mid[thisindex]).getTitle_v2();
 					  
-					// An empty v2 value falls back to the v1 getter, so modes 1 and 2 behave alike
-					// here.
-					if(tag.Length <= 0 || id3 == 0)
+					// In mode 1 an empty v2 value falls back to the v1 getter; mode 2 reads v2 only.
+					if((tag.Length <= 0 && id3 != 2) || id3 == 0)
 						tag = ((mp3infpData)mid[thisindex]).getTitle();
 
 					if(tag.Length > 0)
@@ -101,7 +100,7 @@ namespace Risuhen
 					if(id3 == 1 || id3 == 2)
 						tag = ((mp3infpData)mid[thisindex]).getAritst_v2();
 					  
-					if(tag.Length <= 0 || id3 == 0)
+					if((tag.Length <= 0 && id3 != 2) || id3 == 0)
 						tag = ((mp3infpData)mid[thisindex]).getArtist();
 
 					if(tag.Length > 0)
@@ -127,7 +126,7 @@ namespace Risuhen
 					if(id3 == 1 || id3 == 2)
 						tag = ((mp3infpData)mid[thisindex]).getAlbum_v2();
 					  
-					if(tag.Length <= 0 || id3 == 0)
+					if((tag.Length <= 0 && id3 != 2) || id3 == 0)
 						tag = ((mp3infpData)mid[thisindex]).getAlbum();
 
 					if(tag.Length > 0)

@@ -80,6 +80,11 @@ namespace Risuhen.Tests
 			Assert.False(v2.checkTitle(both, "Title One", -1, 0));
 			// an empty ID3v2 title falls back to ID3v1
 			Assert.True(v2.checkTitle(v1Only, "Only One", -1, 0));
+
+			// ID3v2 alone: no fallback
+			mp3infpEdit v2Only = new mp3infpEdit(true, false, false, 2, IntPtr.Zero);
+			Assert.True(v2Only.checkTitle(both, "Title Two", -1, 0));
+			Assert.False(v2Only.checkTitle(v1Only, "Only One", -1, 0));
 		}
 
 		[Fact]

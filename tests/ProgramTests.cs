@@ -50,6 +50,7 @@ namespace Risuhen.Tests
 		{
 			ProcessStartInfo psi = new ProcessStartInfo("mono", "'" + Path.Combine(bin, "Risuhen.exe") + "' '" + string.Join("' '", args) + "'");
 			psi.UseShellExecute = false;
+			psi.WorkingDirectory = dir;
 			psi.RedirectStandardOutput = true;
 			psi.EnvironmentVariables["MONO_IOMAP"] = "all";
 			using (Process p = Process.Start(psi))
@@ -74,6 +75,10 @@ namespace Risuhen.Tests
 			Assert.Contains("usage", output);
 			Assert.Equal(1, Run(out output, Win(Path.Combine(dir, "none.m3u")), List("empty.m3u"), List("a.m3u", "\\x.mp3")));
 			Assert.Equal(new[] { "[playlist]", "File1=\\x.mp3", "NumberOfEntries=1", "Version=2" }, Read("a.pls"));
+			// a name in the working folder, with no '\'
+			List("b.m3u", "\\x.mp3");
+			Assert.Equal(0, Run(out output, "b.m3u"));
+			Assert.Equal(Read("a.pls"), Read("b.pls"));
 		}
 
 		[Fact]
