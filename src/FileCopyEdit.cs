@@ -54,7 +54,7 @@ namespace Risuhen
 		/// <summary>
 		/// Paths are read from the playlist each time, so they reflect any rewrite already made.
 		/// </summary>
-		public string[] NotingPath()
+		public string[] NothingPath()
 		{
 			string[] result = new string[No_Path.Length];
 			for(int i=0;i<No_Path.Length;i++)
@@ -67,7 +67,7 @@ namespace Risuhen
 		/// <summary>
 		/// index is a position within No_Path, not a playlist line number.
 		/// </summary>
-		public void Delete_NotingPath(int index)
+		public void Delete_NothingPath(int index)
 		{
 			No_Path=Array_Function.RemoveArrayInt(No_Path,index);
 		}
@@ -124,15 +124,15 @@ namespace Risuhen
 		{
 			string path=save_Path+"\\";
 			// For "D:\Music" this yields "D:\"; a UNC path starts with '\' and is rejected.
-			string dirve=path.Substring(0,path.IndexOf('\\')+1);
-			if(dirve.Length<=0||dirve[0]=='\\')
+			string drive=path.Substring(0,path.IndexOf('\\')+1);
+			if(drive.Length<=0||drive[0]=='\\')
 			{
 				return (long)-1;
 			}
 			ulong result;
 			ulong result2;
 			ulong result3;
-			bool flag=GetDiskFreeSpaceEx(dirve+"\\",out result, out result2, out result3);
+			bool flag=GetDiskFreeSpaceEx(drive+"\\",out result, out result2, out result3);
 			if(flag==false)
 			{
 				return (long)-1;

@@ -146,7 +146,7 @@ namespace Risuhen
 		/// <param name="param">セットするパラメータ</param>
 		/// <param name="Category_Name">カテゴリの名前</param>
 		/// <returns></returns>
-		public static bool setIntParamter(string Name, int param, string Category_Name)
+		public static bool setIntParameter(string Name, int param, string Category_Name)
 		{	
 			for(int i=0; i<Category.Length; i++)
 			{

@@ -63,14 +63,14 @@ namespace Risuhen
 			catch(NotExistFileException)
 			{
 				ParamEdit.setStringParameter("Path", string.Empty, "Search");
-				ParamEdit.setIntParamter("SubFolder", 1, "Search");
-				ParamEdit.setIntParamter("Type", 0, "Search");
-				ParamEdit.setIntParamter("Title", 1, "Search");
-				ParamEdit.setIntParamter("Artist", 0, "Search");
-				ParamEdit.setIntParamter("Album", 0, "Search");
-				ParamEdit.setIntParamter("Length", 0, "Search");
-				ParamEdit.setIntParamter("ErrorLength", 2, "Search");
-				ParamEdit.setIntParamter("ID3", 1, "Search");
+				ParamEdit.setIntParameter("SubFolder", 1, "Search");
+				ParamEdit.setIntParameter("Type", 0, "Search");
+				ParamEdit.setIntParameter("Title", 1, "Search");
+				ParamEdit.setIntParameter("Artist", 0, "Search");
+				ParamEdit.setIntParameter("Album", 0, "Search");
+				ParamEdit.setIntParameter("Length", 0, "Search");
+				ParamEdit.setIntParameter("ErrorLength", 2, "Search");
+				ParamEdit.setIntParameter("ID3", 1, "Search");
 				ParamEdit.setStringParameter("Path", string.Empty, "Copy");
 				ParamEdit.setStringParameter("Default", "changeMuvo", "Changing");
 				ParamEdit.saveParameterFile(ini);
@@ -197,19 +197,19 @@ namespace Risuhen
 				fce.FindPath_Nothing(createFindFile());
 
 			string[] errors = new string [0];
-			string[] noting = fce.NotingPath();
+			string[] nothing = fce.NothingPath();
 			long need = 0;
-			for(int i=noting.Length-1; i>=0; i--)
+			for(int i=nothing.Length-1; i>=0; i--)
 			{
-				if(File.Exists(noting[i]))
+				if(File.Exists(nothing[i]))
 				{
-					need += new FileInfo(noting[i]).Length;
+					need += new FileInfo(nothing[i]).Length;
 				}
 				else
 				{
 					// 元のファイルもない曲はコピーしない
-					fce.Delete_NotingPath(i);
-					errors = Array_Function.addArrayString(errors, noting[i]);
+					fce.Delete_NothingPath(i);
+					errors = Array_Function.addArrayString(errors, nothing[i]);
 				}
 			}
 

@@ -132,13 +132,13 @@ namespace Risuhen
 		/// <param name="search_Path">検索ファイル</param>
 		/// <param name="check_Num"></param>
 		/// <returns></returns>
-		public static bool checkItemExsist(string search_Path, int check_Num)
+		public static bool checkItemExist(string search_Path, int check_Num)
 		{
 			int thisindex = search_PathIndex(search_Path);
 			if(thisindex == -1)
 				return false;
 
-			return checkItemNumberExsist(thisindex, check_Num);
+			return checkItemNumberExist(thisindex, check_Num);
 		}
 
 
@@ -148,7 +148,7 @@ namespace Risuhen
 		/// <param name="index"></param>
 		/// <param name="number"></param>
 		/// <returns></returns>
-		public static bool checkItemNumberExsist(int index, int number)
+		public static bool checkItemNumberExist(int index, int number)
 		{
 			// search_num packs one decimal digit per field: ones digit for title, tens for artist,
 			// hundreds for album.
@@ -231,7 +231,7 @@ namespace Risuhen
 
 		public string getTitle()
 		{
-			if(checkItemNumberExsist(thisindex, 1))
+			if(checkItemNumberExist(thisindex, 1))
 			{
 				return title;
 			}
@@ -243,7 +243,7 @@ namespace Risuhen
 
 		public string getArtist()
 		{
-			if(checkItemNumberExsist(thisindex, 10))
+			if(checkItemNumberExist(thisindex, 10))
 			{
 				return artist;
 			}
@@ -254,7 +254,7 @@ namespace Risuhen
 
 		public string getAlbum()
 		{
-			if(checkItemNumberExsist(thisindex, 100))
+			if(checkItemNumberExist(thisindex, 100))
 			{
 				return album;
 			}
@@ -265,14 +265,14 @@ namespace Risuhen
 
 		public string getTitle_v2()
 		{
-			if(checkItemNumberExsist(thisindex, 2))
+			if(checkItemNumberExist(thisindex, 2))
 			{
 				return title_v2;
 			}
 
 			// mp3infpではタイトルが空白を返すときもあるが
 			// それはともかく。
-			if(FileType > MP3INFP_FILE_MP3 && checkItemNumberExsist(thisindex, 1))
+			if(FileType > MP3INFP_FILE_MP3 && checkItemNumberExist(thisindex, 1))
 			{
 				  return title;
 			}
@@ -282,14 +282,14 @@ namespace Risuhen
 			return dst;
 		}
 
-		public string getAritst_v2()
+		public string getArtist_v2()
 		{
-			if(checkItemNumberExsist(thisindex, 20))
+			if(checkItemNumberExist(thisindex, 20))
 			{
 				return artist_v2;
 			}
 
-			if(FileType > MP3INFP_FILE_MP3 && checkItemNumberExsist(thisindex, 10))
+			if(FileType > MP3INFP_FILE_MP3 && checkItemNumberExist(thisindex, 10))
 			{
 				return artist;
 			}
@@ -300,12 +300,12 @@ namespace Risuhen
 
 		public string getAlbum_v2()
 		{
-			if(checkItemNumberExsist(thisindex, 200))
+			if(checkItemNumberExist(thisindex, 200))
 			{
 				return album_v2;
 			}
 
-			if(FileType > MP3INFP_FILE_MP3 && checkItemNumberExsist(thisindex, 100))
+			if(FileType > MP3INFP_FILE_MP3 && checkItemNumberExist(thisindex, 100))
 			{
 				return album;
 			}
@@ -341,7 +341,7 @@ namespace Risuhen
 				number = otherNumber;
 			}
 
-			if(!checkItemNumberExsist(thisindex, number))
+			if(!checkItemNumberExist(thisindex, number))
 			{
 				search_num[thisindex] += number;
 			}
@@ -353,7 +353,7 @@ namespace Risuhen
 		/// </summary>
 		public int getLength()
 		{
-			if(checkItemNumberExsist(thisindex, 1000))
+			if(checkItemNumberExist(thisindex, 1000))
 			{
 				return length;
 			}

@@ -98,7 +98,7 @@ namespace Risuhen
 					string tag = string.Empty;
 
 					if(id3 == 1 || id3 == 2)
-						tag = ((mp3infpData)mid[thisindex]).getAritst_v2();
+						tag = ((mp3infpData)mid[thisindex]).getArtist_v2();
 					  
 					if((tag.Length <= 0 && id3 != 2) || id3 == 0)
 						tag = ((mp3infpData)mid[thisindex]).getArtist();
