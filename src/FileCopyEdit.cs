@@ -8,7 +8,7 @@ namespace Risuhen
 		private PlaylistEdit pe;
 		private int[] No_Path;
 		[System.Runtime.InteropServices.DllImport("kernel32.dll")]
-		private static extern bool GetDiskFreeSpaceEx(string s1,out ulong l1,out ulong l2,out ulong l3);
+		private static extern bool GetDiskFreeSpaceEx(string directory,out ulong freeBytesAvailable,out ulong totalBytes,out ulong totalFreeBytes);
 
 		public FileCopyEdit(PlaylistEdit playlistedit, string save_Path_c)
 		{
@@ -129,15 +129,15 @@ namespace Risuhen
 			{
 				return (long)-1;
 			}
-			ulong result;
-			ulong result2;
-			ulong result3;
-			bool flag=GetDiskFreeSpaceEx(drive+"\\",out result, out result2, out result3);
+			ulong freeBytesAvailable;
+			ulong totalBytes;
+			ulong totalFreeBytes;
+			bool flag=GetDiskFreeSpaceEx(drive+"\\",out freeBytesAvailable, out totalBytes, out totalFreeBytes);
 			if(flag==false)
 			{
 				return (long)-1;
 			}
-			return (long)result/1024L;
+			return (long)freeBytesAvailable/1024L;
 		}
 	}
 }

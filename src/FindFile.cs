@@ -10,7 +10,7 @@ namespace Risuhen
 		System.Text.StringBuilder result;
 		int type;
 		[System.Runtime.InteropServices.DllImport("kernel32.dll")]
-		private static extern int GetLongPathName(string s1,System.Text.StringBuilder s2 , int i1);
+		private static extern int GetLongPathName(string shortPath,System.Text.StringBuilder longPath , int bufferLength);
 		mp3infpEdit mie=null;
 		bool checklen;
 		int errorlen;

@@ -36,7 +36,7 @@ namespace Risuhen
 			int staypoint = startpoint;
 			int endpoint = startpoint;
 
-			int[] Byte = new int [0];
+			int[] Order = new int [0];
 
 			// An option with no trailing ";" is never read.
 			while((endpoint = Command.IndexOf(";", staypoint)) >= 0)
@@ -123,7 +123,7 @@ namespace Risuhen
 						FileCopy = true;
 					}
 
-					// Byte gets one value for every name added to Changing, so the two arrays stay
+					// Order gets one value for every name added to Changing, so the two arrays stay
 					// the same length for the paired sort.
 					Changing = Array_Function.addArrayString(Changing, Command.Substring(staypoint, startpoint - staypoint));
 					if(Command[startpoint] == '[')
@@ -136,13 +136,13 @@ namespace Risuhen
 							{
 								try
 								{
-									Byte = Array_Function.addArrayInt(Byte, int.Parse(Command.Substring(staypoint, startpoint - staypoint)));
+									Order = Array_Function.addArrayInt(Order, int.Parse(Command.Substring(staypoint, startpoint - staypoint)));
 								}
 								catch(FormatException)
 								{
 									// A non-numeric argument counts as 0, the same as having no
 									// argument.
-									Byte = Array_Function.addArrayInt(Byte, 0);
+									Order = Array_Function.addArrayInt(Order, 0);
 								}
 								break;
 							}
@@ -150,7 +150,7 @@ namespace Risuhen
 					}
 					else
 					{
-						Byte = Array_Function.addArrayInt(Byte, 0);
+						Order = Array_Function.addArrayInt(Order, 0);
 					}
 				}
 				staypoint = endpoint + 1;
@@ -158,9 +158,9 @@ namespace Risuhen
 
 			if(SpecifyChanging)
 			{
-				// Changing and Byte are sorted together, keeping each name aligned with its
+				// Changing and Order are sorted together, keeping each name aligned with its
 				// number.
-				Array_Function.DoubleSortArrayString(ref Changing, ref Byte, true);
+				Array_Function.DoubleSortArrayString(ref Changing, ref Order, true);
 			}
 			else
 			{

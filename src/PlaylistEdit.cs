@@ -19,10 +19,10 @@ namespace Risuhen
 
         //ファイルパスのフルパスを8.3ファイルパスに変換して返す関数
         [DllImport("kernel32.dll")]
-        private static extern int GetShortPathName(string s1, StringBuilder s2, int i1);
+        private static extern int GetShortPathName(string longPath, StringBuilder shortPath, int bufferLength);
         //8.3ファイルパスのフルパスを長いファイルパスに変換して返す関数
         [DllImport("kernel32.dll")]
-        private static extern int GetLongPathName(string s1, StringBuilder s2, int i1);
+        private static extern int GetLongPathName(string shortPath, StringBuilder longPath, int bufferLength);
 
         //引数ファイルの情報を取得
         public PlaylistEdit(string File_Path)
