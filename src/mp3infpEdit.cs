@@ -51,15 +51,14 @@ namespace Risuhen
 		{
 			bool ret = true;
 
-			int thisindex;
-			thisindex = mp3infpData.search_PathIndex(Path);
+			int thisindex = mp3infpData.search_PathIndex(Path);
 
 			// A newly supported file is added to mid, and its index equals its slot in the shared
 			// path list only while both grow together.
 			if(thisindex < 0 && mp3infpData.mp3infp_support(Path))
 				{thisindex = mid.Add(new mp3infpData(Path));}
 			else if(thisindex < 0)
-				{ret = ret ? false:false;}
+				ret = false;
 
 
 			if(title)
@@ -79,14 +78,12 @@ namespace Risuhen
 					{
 						// Matching is a substring test: the tag must appear somewhere inside
 						// checkStr.
-						if(checkStr.IndexOf(tag) != -1)
-							{ret = ret ? true:false;}
-						else
-							{ret = ret ? false:false;}
+						if(checkStr.IndexOf(tag) == -1)
+							ret = false;
 					}
 					else
 					{
-						ret = ret ? false:false ;
+						ret = false;
 					}
 				}
 			}
@@ -105,14 +102,12 @@ namespace Risuhen
 
 					if(tag.Length > 0)
 					{
-						if(checkStr.IndexOf(tag) != -1)
-							{ret = ret ? true:false;}
-						else
-							{ret = ret ? false:false;}
+						if(checkStr.IndexOf(tag) == -1)
+							ret = false;
 					}
 					else
 					{
-						ret = ret ? false:false ;
+						ret = false;
 					}
 				}
 			}
@@ -131,14 +126,12 @@ namespace Risuhen
 
 					if(tag.Length > 0)
 					{
-						if(checkStr.IndexOf(tag) != -1)
-							{ret = ret ? true:false;}
-						else
-							{ret = ret ? false:false;}
+						if(checkStr.IndexOf(tag) == -1)
+							ret = false;
 					}
 					else
 					{
-						ret = ret ? false:false ;
+						ret = false;
 					}
 				}
 			}
@@ -152,11 +145,7 @@ namespace Risuhen
 				{
 					int tag = ((mp3infpData)mid[thisindex]).getLength();
 
-					if((length - errorlength <= tag) && (tag <= length + errorlength))
-						{ret = ret ? true:false;}
-					else
-						{ret = ret ? false:false;}
-					
+					ret = (length - errorlength <= tag) && (tag <= length + errorlength);
 				}
 			}
 
