@@ -143,15 +143,13 @@ namespace Risuhen
 				{
 					if(type==true&&array[j+1]<array[j])
 					{
-						int data=0;
-						data=array[j];
+						int data=array[j];
 						array[j]=array[j+1];
 						array[j+1]=data;
 					}
 					else if(type==false&&array[j+1]>array[j])
 					{
-						int data=0;
-						data=array[j];
+						int data=array[j];
 						array[j]=array[j+1];
 						array[j+1]=data;
 					}

@@ -127,7 +127,7 @@ namespace Risuhen
 			string drive=path.Substring(0,path.IndexOf('\\')+1);
 			if(drive.Length<=0||drive[0]=='\\')
 			{
-				return (long)-1;
+				return -1;
 			}
 			ulong freeBytesAvailable;
 			ulong totalBytes;
@@ -135,7 +135,7 @@ namespace Risuhen
 			bool flag=GetDiskFreeSpaceEx(drive+"\\",out freeBytesAvailable, out totalBytes, out totalFreeBytes);
 			if(flag==false)
 			{
-				return (long)-1;
+				return -1;
 			}
 			return (long)freeBytesAvailable/1024L;
 		}

@@ -177,15 +177,7 @@ namespace Risuhen
 			{
 				// result.Capacity bounds the buffer; a longer path makes the call return a size
 				// above it and leaves result empty, which callers treat as not found.
-				int length2=GetLongPathName(Path+"\\"+Name,result,result.Capacity);
-				if(length2==0)
-				{
-					flag=false;
-				}
-				else
-				{
-					flag=true;
-				}
+				flag=GetLongPathName(Path+"\\"+Name,result,result.Capacity)!=0;
 			}
 			if(type==1 || (type==2 && !flag))
 			{

@@ -152,8 +152,6 @@ namespace Risuhen
 		{
 			// search_num packs one decimal digit per field: ones digit for title, tens for artist,
 			// hundreds for album.
-			bool ret;
-
 			int temp = number;
 			// keta counts the decimal digits of number, so 1 gives 1, 10 gives 2 and 200 gives 3.
 			int keta = 0;
@@ -179,12 +177,7 @@ namespace Risuhen
 
 			// A digit of 3 means both the v1 and v2 values for that field are cached, so either
 			// request is a hit.
-			if(s == n || s == 3)
-				ret = true;
-			else
-				ret = false;
-
-			return ret;
+			return s == n || s == 3;
 		}
 		
 
@@ -216,7 +209,7 @@ namespace Risuhen
 
 			// Load must succeed before GetType is asked, since the type describes the most
 			// recently loaded file.
-			if(mp3infp_Load(hWnd, path) == 0)
+			if(mp3infp_Load(hWnd, path) == ERROR_SUCCESS)
 			{
 				int checkfile = mp3infp_GetType();
 				if(checkfile == MP3INFP_FILE_UNKNOWN)
@@ -237,8 +230,7 @@ namespace Risuhen
 			}
 
 			// Title uses digit value 1 in the ones place for both the v1 and v2 slots here.
-			string dst = getsetValue("INAM_v1", "INAM", 1, 1, ref title, ref title);
-			return dst;
+			return getsetValue("INAM_v1", "INAM", 1, 1, ref title, ref title);
 		}
 
 		public string getArtist()
@@ -248,8 +240,7 @@ namespace Risuhen
 				return artist;
 			}
 
-			string dst = getsetValue("IART_v1", "IART", 10, 10, ref artist, ref artist);
-			return dst;
+			return getsetValue("IART_v1", "IART", 10, 10, ref artist, ref artist);
 		}
 
 		public string getAlbum()
@@ -259,8 +250,7 @@ namespace Risuhen
 				return album;
 			}
 
-			string dst = getsetValue("IPRD_v1", "IPRD", 100, 100, ref album, ref album);
-			return dst;
+			return getsetValue("IPRD_v1", "IPRD", 100, 100, ref album, ref album);
 		}
 
 		public string getTitle_v2()
@@ -278,8 +268,7 @@ namespace Risuhen
 			}
 
 			// The v2 request uses digit value 2, and its fallback target is the v1 title field.
-			string dst = getsetValue("INAM_v2", "INAM", 2, 1, ref title_v2, ref title);
-			return dst;
+			return getsetValue("INAM_v2", "INAM", 2, 1, ref title_v2, ref title);
 		}
 
 		public string getArtist_v2()
@@ -294,8 +283,7 @@ namespace Risuhen
 				return artist;
 			}
 
-			string dst = getsetValue("IART_v2", "IART", 20, 10, ref artist_v2, ref artist);
-			return dst;
+			return getsetValue("IART_v2", "IART", 20, 10, ref artist_v2, ref artist);
 		}
 
 		public string getAlbum_v2()
@@ -311,8 +299,7 @@ namespace Risuhen
 			}
 
 			// Album uses the hundreds digit: 100 for v1 and 200 for v2.
-			string dst = getsetValue("IPRD_v2", "IPRD", 200, 100, ref album_v2, ref album);
-			return dst;
+			return getsetValue("IPRD_v2", "IPRD", 200, 100, ref album_v2, ref album);
 		}
 
 		/// <summary>
